@@ -1,0 +1,319 @@
+using System;
+using System.Collections.Generic;
+using System.Threading;
+using System.Reflection;
+using System.Data;
+using System.ServiceProcess;
+using GALDALIA.BaseContext.Common;
+using GALDALIA.BaseContext.Concrete;
+using GALDALIA.BaseSecurity;
+using GALDALIA.PFEPBusinessServices.BusinessServices.Business;
+using GALDALIA.PFEPBusinessServices.BusinessServices.Model.Data;
+using GALDALIA.PFEPBusinessServices.BusinessServices.Model.Enum;
+using GALDALIA.PFEPBusinessServices.CommonServices.Business;
+using GALDALIA.PFEPBusinessServices.CommonServices.Model.Data;
+using GALDALIA.PFEPBusinessServices.CommonServices.Model.Enum;
+
+namespace GALDALIA.PFEPWindowsServices.CommonServices
+{
+    /// <summary>
+    /// 启动服务
+    /// </summary>
+    public class ThreadWithState
+    {
+        /// <summary>
+        /// Runs forever on its own thread; the only exit is an exception, which emails the
+        /// administrator, logs and stops the service.
+        /// </summary>
+        public void ThreadProcessing()
+        {
+            LoggerContext2.CreateInstance().Write("Log", UtilityBase.GetExceptionMessage(MethodBase.GetCurrentMethod(), null, "\r\n\r\n..... 调试启动服务 等待20秒 .....\r\n\r\n"));
+            // Joining the current thread on itself just blocks for 20 seconds, giving time to
+            // attach a debugger after start.
+            Thread.CurrentThread.Join(20 * 1000);
+            LoggerContext2.CreateInstance().Write("Log", UtilityBase.GetExceptionMessage(MethodBase.GetCurrentMethod(), null, "\r\n\r\n..... 调试启动服务 已经等待20秒 .....\r\n\r\n"));
+            try
+            {
+                while (true)
+                {
+                    bool execFalg = false;
+                    // Hour of day is computed but not used to gate the run; every pass runs
+                    // regardless.
+                    string currentDateTime = DateTime.Now.ToString("HH");
+
+                    #region    根据供应商，更新SapPlus的财年Id信息
+
+                    string supplierCodes = string.Empty;
+                    ResultMessage r = new ResultMessage();
+                    Dictionary<string, object> dicName = new Dictionary<string, object>();
+                    using (IDataReader drDelete = new DbCommonBusiness(ConfigInfo.DB.ConnStr, ConfigInfo.DB.DbType).GetMaterialPricingInfoBySupplier(null, dicName, r))
+                    {
+                        if (drDelete != null)
+                        {
+                            while (drDelete.Read())
+                            {
+                                // Fresh result per row so one row's failure does not mark later
+                                // rows as failed.
+                                r = new ResultMessage();
+
+                                string sapPlusId = drDelete["SapPlusId"].ToString();
+                                DateTime effectTime = GetDate(drDelete["EffectTime"].ToString());
+                                // Codes are appended once per row, so a supplier with several
+                                // quotes appears several times in the list, e.g. "A01,A01,B02".
+                                string supplierCode = drDelete["供方编号"].ToString();
+                                if (supplierCodes.Trim().Length > 0) supplierCodes += ",";
+                                supplierCodes += supplierCode;
+                                string deliveryTime = drDelete["交货周期"].ToString();
+                                string zxbzl = drDelete["最小包装量"].ToString();
+                                string zxshl = drDelete["最小送货量"].ToString();
+                                // A blank or non-numeric PB00 throws here and ends the whole
+                                // service via the outer catch.
+                                decimal pb00 = decimal.Parse(drDelete["PB00"].ToString());
+                                string currency = drDelete["币别"].ToString();
+                                string priceUnit = drDelete["价格单位"].ToString();
+                                DateTime approvalFinishedDate = GetDate(drDelete["审批完成时间"].ToString());
+                                int workday = GetWorkday(drDelete["Workday"].ToString());
+                                // Days from effect time to approval completion; a blank date maps
+                                // to the default minimum date, which can make this large or
+                                // negative.
+                                TimeSpan ts = approvalFinishedDate.Subtract(effectTime);
+                                int enquiryCount = ts.Days;
+                                int totalDay = enquiryCount;
+                                // Overdue only when strictly more days than the allowed workday
+                                // count, e.g. 12 days with 10 allowed gives "超期" and 2 overdue
+                                // days.
+                                string isExceedTime = totalDay > workday ? "超期" : "未超期";
+                                int exceedTimeCount = totalDay - workday;
+                                // Clamped so early approvals record 0 rather than a negative
+                                // count.
+                                exceedTimeCount = exceedTimeCount <= 0 ? 0 : exceedTimeCount;
+
+                                SapPlus sapPlus = new SapPlus();
+                                sapPlus.SupplierCode = supplierCode;
+                                sapPlus.DeliveryTime = deliveryTime;
+                                sapPlus.ZXBZL = zxbzl;
+                                sapPlus.ZXSHL = zxshl;
+                                sapPlus.PB00 = pb00;
+                                sapPlus.Currency = currency;
+                                sapPlus.PriceUnit = priceUnit;
+                                sapPlus.ApprovalFinishedDate = approvalFinishedDate;
+                                // GetHashCode on an enum value returns its underlying integer,
+                                // which is what is stored.
+                                sapPlus.SapStatus = SapStatus.报价单完成.GetHashCode();
+                                sapPlus.EnquiryStatus = "已审批";
+                                sapPlus.EnquiryCount = enquiryCount.ToString();
+                                sapPlus.IsExceedTime = isExceedTime;
+                                sapPlus.ExceedTimeCount = exceedTimeCount.ToString();
+
+                                Dictionary<string, object> where = new Dictionary<string, object>();
+                                where.Add("SapPlusId", sapPlusId);
+
+                                new SapPlusBusiness(ConfigInfo.DB.ConnStr, ConfigInfo.DB.DbType).UpdateSapPlus(null, sapPlus, where, r);
+                            }
+                            if (!drDelete.IsClosed)
+                            {
+                                drDelete.Close();
+                            }
+                        }
+                    }
+
+                    #endregion
+
+                    #region    继续操作
+
+                    #region 更改Supplier、Receiving site中供应商
+                    // Master-data checks run only when at least one quote row was processed this
+                    // pass.
+                    if (supplierCodes.Trim().Length > 0)
+                    {
+                        Thread.Sleep(1000 * 60);    //暂停一分钟
+
+                        #region 更改Supplier中供应商
+                        r = new ResultMessage();
+                        DataTable dt = new SupplierMainDataBusiness(ConfigInfo.DB.ConnStr, ConfigInfo.DB.DbType).GetSupplierCodeIsExists(null, supplierCodes, r);
+                        if (dt != null)
+                        {
+                            // Codes absent from the returned table are mailed; duplicates in
+                            // supplierCodes can repeat in the mail body.
+                            string newSupplier = GetNewSuppiler(supplierCodes, dt);
+
+                            if (newSupplier.Trim().Length > 0)
+                            {
+                                Emailer emailer = new Emailer();
+                                emailer.Operator = Utility.serviceName;
+                                emailer.MailTo = ConfigInfo.Key.GetInstance().MailToAdmin;
+                                emailer.MailCc = string.Empty;
+                                emailer.MailBcc = string.Empty;
+                                emailer.Subject = string.Format("供应商主数据需要添加新供应商");
+                                emailer.Body = "新供应商为：" + newSupplier + "<br/><br/>";
+                                new DbCommonBusiness(ConfigInfo.DB.ConnStr, ConfigInfo.DB.DbType).AddEmailTask(null, emailer, r);
+                            }
+                        }
+                        #endregion
+
+                        #region 更改Receiving site中供应商
+                        Thread.Sleep(1000 * 60);    //暂停一分钟
+
+                        r = new ResultMessage();
+                        DataTable dt2 = new ReceivingSiteBusiness(ConfigInfo.DB.ConnStr, ConfigInfo.DB.DbType).GetSupplierCodeIsExists(null, supplierCodes, r);
+                        if (dt2 != null)
+                        {
+                            string newSupplier = GetNewSuppiler(supplierCodes, dt2);
+
+                            if (newSupplier.Trim().Length > 0)
+                            {
+                                Emailer emailer = new Emailer();
+                                emailer.Operator = Utility.serviceName;
+                                emailer.MailTo = ConfigInfo.Key.GetInstance().MailToAdmin;
+                                emailer.MailCc = string.Empty;
+                                emailer.MailBcc = string.Empty;
+                                emailer.Subject = string.Format("收料地点需要添加新供应商");
+                                emailer.Body = "新供应商为：" + newSupplier + "<br/><br/>";
+                                new DbCommonBusiness(ConfigInfo.DB.ConnStr, ConfigInfo.DB.DbType).AddEmailTask(null, emailer, r);
+                            }
+                        }
+                        #endregion
+                    }
+                    Thread.Sleep(1000 * 60);    //暂停一分钟
+                    #endregion
+                    #endregion
+                    execFalg = true;
+                    // One-hour pause between passes; with the three one-minute pauses a full cycle
+                    // takes a little over an hour.
+                    Thread.Sleep(3600 * 1000 * 1);       //暂停1个小时，也就是每个小时，执行一次
+                    // execFalg is always true by now, so this extra pause never runs.
+                    if (execFalg == false)
+                    {
+                        Thread.Sleep(1000 * 60);
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                string msg = string.Format("服务({0})异常停止，停止时间({1})[邮件提醒管理员]",
+                                              Utility.serviceName,
+                                              DateTime.Now);
+
+                #region 发送邮件给管理员
+                ResultMessage r = new ResultMessage();
+                Emailer emailer = new Emailer();
+                emailer.Operator = Utility.serviceName;
+                emailer.MailTo = ConfigInfo.Key.GetInstance().MailToAdmin;
+                emailer.MailCc = string.Empty;
+                emailer.MailBcc = string.Empty;
+                emailer.Subject = string.Format("主题：服务（{0}）异常", Utility.serviceName);
+                // Only the exception message is mailed; the stack trace goes to the log below.
+                emailer.Body = msg + "<br/><br/>所属机器：" + ConfigInfo.Key.GetInstance().MachineName + "<br/><br/>邮件异常信息：<br/>" + ex.Message.ToString(); ;
+                new DbCommonBusiness(ConfigInfo.DB.ConnStr, ConfigInfo.DB.DbType).AddEmailTask(null, emailer, r);
+                // Mail outcome is appended so the log shows whether the administrator was
+                // notified.
+                msg += string.Format("_邮件发送给管理员[{0}]",
+                                              r.Status == ResultType.Success ? "成功" : "失败");
+                #endregion
+
+                #region 记录事件日志
+                LoggerContext2.CreateInstance().Write("Error", UtilityBase.GetExceptionMessage(MethodBase.GetCurrentMethod(), ex, msg));
+                #endregion
+
+                #region 服务停止
+                // Stopping from inside the service itself; OnStop only sets a flag, so this thread
+                // ends because the catch block returns.
+                ServiceController svcCtr = new ServiceController(Utility.serviceName);
+                svcCtr.Stop();
+                #endregion
+            }
+        }
+
+        private DateTime GetDate(string d)
+        {
+            try
+            {
+                // Blank or unparsable text falls back to the library's default minimum date
+                // instead of throwing.
+                return d.Trim().Length <= 0 ? DateTime.Parse(UtilityBase.DefaultMinDate) : DateTime.Parse(d);
+            }
+            catch
+            {
+                return DateTime.Parse(UtilityBase.DefaultMinDate);
+            }
+        }
+
+        private int GetWorkday(string w)
+        {
+            try
+            {
+                // Non-numeric workday counts become 0, so any positive day span counts as overdue.
+                return int.Parse(w);
+            }
+            catch
+            {
+                return 0;
+            }
+        }
+
+        /// <summary>
+        /// Not called anywhere in the shown code.
+        /// </summary>
+        private bool TimeOut(string time)
+        {
+            string times = ConfigInfo.Key.GetInstance().Times;
+            if (times == null || times.Trim().Length <= 0)
+            {
+                return false;
+            }
+            else
+            {
+                // A value starting with '|' fails this test and is compared whole, not split.
+                if (times.IndexOf('|') > 0)
+                {
+                    string[] values = times.Split('|');
+                    foreach (string value in values)
+                    {
+                        if (value == time)
+                        {
+                            return true;
+                        }
+                    }
+                }
+                else
+                {
+                    if (times == time)
+                    {
+                        return true;
+                    }
+                }
+                return false;
+            }
+        }
+
+        /// <summary>
+        /// Exact, case-sensitive match against the SupplierCode column; returns an empty string
+        /// when every code is found.
+        /// </summary>
+        private string GetNewSuppiler(string supplierCodes, DataTable dt)
+        {
+            string newSupplier = string.Empty;
+            foreach (string supplierCode in supplierCodes.Split(','))
+            {
+                bool flag = false;
+                foreach (DataRow dr in dt.Rows)
+                {
+                    if (supplierCode.Equals(dr["SupplierCode"].ToString()))
+                    {
+                        flag = true;
+                        break;
+                    }
+                }
+                if (flag == false)
+                {
+                    if (newSupplier.Trim().Length > 0)
+                    {
+                        newSupplier += ",";
+                    }
+                    newSupplier += supplierCode;
+                }
+            }
+            return newSupplier;
+        }
+    }
+}
