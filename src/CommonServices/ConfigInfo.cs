@@ -10,11 +10,11 @@ namespace GALDALIA.PFEPWindowsServices.CommonServices
         static ResultMessage r = new ResultMessage();
 
         /// <summary>
-        /// Path_DA adds its own separator while Path_SysConfig does not, so the two only resolve
-        /// alike when BaseDirectory ends with a backslash, as it normally does for a service.
+        /// Both paths add their own separator, so they resolve whether or not BaseDirectory ends
+        /// with one.
         /// </summary>
         static readonly string Path_DA = AppDomain.CurrentDomain.BaseDirectory + "\\DA.xml";
-        static readonly string Path_SysConfig = AppDomain.CurrentDomain.BaseDirectory + "Config\\System\\Config.xml"; 
+        static readonly string Path_SysConfig = AppDomain.CurrentDomain.BaseDirectory + "\\Config\\System\\Config.xml"; 
 
         public class Sys
         {

@@ -12,7 +12,6 @@ using GALDALIA.PFEPBusinessServices.BusinessServices.Model.Data;
 using GALDALIA.PFEPBusinessServices.BusinessServices.Model.Enum;
 using GALDALIA.PFEPBusinessServices.CommonServices.Business;
 using GALDALIA.PFEPBusinessServices.CommonServices.Model.Data;
-using GALDALIA.PFEPBusinessServices.CommonServices.Model.Enum;
 
 namespace GALDALIA.PFEPWindowsServices.CommonServices
 {

@@ -1,0 +1,11 @@
+namespace GALDALIA.BaseContext.Common
+{
+    /// <summary>
+    /// 执行结果类型
+    /// </summary>
+    public enum ResultType
+    {
+        Failure,
+        Success
+    }
+}
