@@ -12,8 +12,8 @@ namespace GALDALIA.PFEPWindowsServices
     /// </summary>
     public class StartService : System.ServiceProcess.ServiceBase
     {
-        //停止服务标示
-        bool isStop = false;
+        //停止服务标示，工作线程在其为 true 时不执行
+        internal static bool isStop = false;
 
         /// <summary> 
         /// 必需的设计器变量。
@@ -23,11 +23,10 @@ namespace GALDALIA.PFEPWindowsServices
         public StartService()
         {
             InitializeComponent();
-            // Pause, continue and stop only flip isStop; the worker thread never reads it, so
-            // processing continues until an exception.
+            // Pause and stop set isStop, continue clears it; the worker thread starts no pass
+            // while it is set.
             this.CanPauseAndContinue = true;
             this.CanStop = true;
-            this.isStop = false;
         }
 
         /// <summary>
@@ -36,7 +35,7 @@ namespace GALDALIA.PFEPWindowsServices
         protected override void OnPause()
         {
             LoggerContext2.CreateInstance().Write("Operation", UtilityBase.GetExceptionMessage(MethodBase.GetCurrentMethod(), null, "\r\n\r\n.....暂停服务.....\r\n\r\n"));
-            // Only a flag; does not suspend the worker thread.
+            // The worker thread starts no pass until continued.
             isStop = true;
         }
 
@@ -55,8 +54,8 @@ namespace GALDALIA.PFEPWindowsServices
         protected override void OnStop()
         {
             LoggerContext2.CreateInstance().Write("Operation", UtilityBase.GetExceptionMessage(MethodBase.GetCurrentMethod(), null, "\r\n\r\n.....停止服务.....\r\n\r\n"));
-            // The worker thread keeps running after stop is requested, since it never checks this
-            // flag.
+            // The worker thread starts no further pass; as a background thread it does not keep
+            // the process alive.
             isStop = true;
         }
 
@@ -77,7 +76,8 @@ namespace GALDALIA.PFEPWindowsServices
                     // control manager expects.
                     ThreadWithState threadWitchState = new ThreadWithState();
                     System.Threading.Thread threadProcessFiles = new System.Threading.Thread(new System.Threading.ThreadStart(threadWitchState.ThreadProcessing));
-                    // Foreground thread, so the process stays alive while it runs.
+                    // Background thread, so it does not keep the process alive once the service stops.
+                    threadProcessFiles.IsBackground = true;
                     threadProcessFiles.Start();
                 }
             }

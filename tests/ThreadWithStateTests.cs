@@ -73,6 +73,49 @@ namespace GALDALIA.PFEPWindowsServices.Tests
             Assert.Contains("FormatException", log);
         }
 
+        [Fact]
+        public void Pause_StartsNoPassUntilContinued()
+        {
+            AddQuote(4, "PAUSE-A", 5, 1m);
+            PausableService service = new PausableService();
+            service.Pause();
+            Start();
+            Thread.Sleep(30 * 1000);
+            object paused = Query("SELECT EnquiryStatus FROM SapPlus").Rows[0][0];
+            service.Continue();
+
+            Assert.Equal(DBNull.Value, paused);
+            Assert.True(WaitFor(() => "已审批".Equals(Query("SELECT EnquiryStatus FROM SapPlus").Rows[0][0]), 90));
+        }
+
+        [Fact]
+        public void Abort_AtProcessExit_IsNoFailure()
+        {
+            Thread worker = Start();
+            Thread.Sleep(25 * 1000);
+            // 服务停止后进程退出时，后台线程被中止
+            worker.Abort();
+
+            Assert.True(worker.Join(10 * 1000));
+            Assert.Empty(Query("SELECT * FROM EmailTask WHERE Subject LIKE @p0", "主题：服务%").Rows);
+        }
+
+        /// <summary>
+        /// 经 StartService 自身的 OnPause、OnContinue 暂停与继续服务
+        /// </summary>
+        private class PausableService : StartService
+        {
+            public void Pause()
+            {
+                OnPause();
+            }
+
+            public void Continue()
+            {
+                OnContinue();
+            }
+        }
+
         /// <summary>
         /// 一条询价：SapPlus 行（2026-11-02 生效，10个工作日）及其报价，审批于生效后 days 天完成
         /// </summary>

@@ -35,6 +35,12 @@ namespace GALDALIA.PFEPWindowsServices.CommonServices
             {
                 while (true)
                 {
+                    //服务暂停或停止时不执行，一分钟后再检查
+                    if (StartService.isStop)
+                    {
+                        Thread.Sleep(1000 * 60);
+                        continue;
+                    }
                     bool execFalg = false;
                     // Hour of day is computed but not used to gate the run; every pass runs
                     // regardless.
@@ -187,7 +193,8 @@ namespace GALDALIA.PFEPWindowsServices.CommonServices
                     }
                 }
             }
-            catch (Exception ex)
+            // A background thread is aborted when the stopped service's process exits: not a failure.
+            catch (Exception ex) when (!(ex is ThreadAbortException))
             {
                 string msg = string.Format("服务({0})异常停止，停止时间({1})[邮件提醒管理员]",
                                               Utility.serviceName,
