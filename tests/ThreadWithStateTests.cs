@@ -29,7 +29,10 @@ namespace GALDALIA.PFEPWindowsServices.Tests
         {
             AddQuote(1, "PASS-A", 12, 12.5m);
             AddQuote(2, "PASS-B", 8, 3m);
-            Query("INSERT INTO SupplierMainData (SupplierCode) VALUES (@p0)", "PASS-A");
+            // 价格为空的报价不更新，也不中止其余的处理
+            AddQuote(3, "PASS-C", 5, null);
+            Query("INSERT INTO SupplierMainData (SupplierCode) VALUES (@p0), (@p1)", "PASS-A", "PASS-C");
+            Query("INSERT INTO ReceivingSite (SupplierCode) VALUES (@p0)", "PASS-C");
             Start();
 
             string sql = "SELECT Operator, Subject, Body FROM EmailTask WHERE MailTo = @p0 AND Body LIKE @p1 ORDER BY Body";
@@ -49,28 +52,32 @@ namespace GALDALIA.PFEPWindowsServices.Tests
             Assert.Equal(12.5m, rows.Rows[0]["PB00"]);
             Assert.Equal(new DateTime(2026, 11, 14), rows.Rows[0]["ApprovalFinishedDate"]);
             Assert.Equal(new object[] { "30", "100", "500", "CNY", "1" }, new[] { rows.Rows[0]["DeliveryTime"], rows.Rows[0]["ZXBZL"], rows.Rows[0]["ZXSHL"], rows.Rows[0]["Currency"], rows.Rows[0]["PriceUnit"] });
+            Assert.Equal(DBNull.Value, rows.Rows[2]["EnquiryStatus"]);
         }
 
         [Fact]
-        public void BlankPB00_MailsAdministratorAndLogsError()
+        public void Failure_MailsAdministratorAndLogsError()
         {
             string errorLog = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Log", "Error.txt");
             if (File.Exists(errorLog))
             {
                 File.Delete(errorLog);
             }
-            AddQuote(3, "FAIL-A", 5, null);
+            Thread worker = Start();
+            Thread.Sleep(25 * 1000);
+            // 处理中出现异常：在工作线程的一分钟暂停中中断它
+            worker.Interrupt();
 
-            Assert.True(Start().Join(60 * 1000));
+            Assert.True(worker.Join(60 * 1000));
 
             DataTable mail = Query("SELECT MailTo, Body FROM EmailTask WHERE Subject = @p0", "主题：服务（GALDALIA.PFEPWindowsServices）异常");
             Assert.Equal(MailToAdmin, Assert.Single(mail.Rows.Cast<DataRow>())["MailTo"]);
             string body = mail.Rows[0]["Body"].ToString();
             Assert.Contains("所属机器：localhost", body);
-            Assert.EndsWith(Assert.Throws<FormatException>(() => decimal.Parse(string.Empty)).Message, body);
+            Assert.EndsWith(new ThreadInterruptedException().Message, body);
             string log = File.ReadAllText(errorLog);
             Assert.Contains("_邮件发送给管理员[成功]", log);
-            Assert.Contains("FormatException", log);
+            Assert.Contains("ThreadInterruptedException", log);
         }
 
         [Fact]

@@ -71,16 +71,16 @@ namespace GALDALIA.PFEPWindowsServices.CommonServices
                                 string deliveryTime = drDelete["交货周期"].ToString();
                                 string zxbzl = drDelete["最小包装量"].ToString();
                                 string zxshl = drDelete["最小送货量"].ToString();
-                                // A blank or non-numeric PB00 throws here and ends the whole
-                                // service via the outer catch.
-                                decimal pb00 = decimal.Parse(drDelete["PB00"].ToString());
+                                // A blank or non-numeric PB00 leaves this row unchanged; the
+                                // other rows are still processed.
+                                decimal pb00;
+                                if (!decimal.TryParse(drDelete["PB00"].ToString(), out pb00)) continue;
                                 string currency = drDelete["币别"].ToString();
                                 string priceUnit = drDelete["价格单位"].ToString();
                                 DateTime approvalFinishedDate = GetDate(drDelete["审批完成时间"].ToString());
                                 int workday = GetWorkday(drDelete["Workday"].ToString());
                                 // Days from effect time to approval completion; a blank date maps
-                                // to the default minimum date, which can make this large or
-                                // negative.
+                                // to the default minimum date, and the counts are then not stored.
                                 TimeSpan ts = approvalFinishedDate.Subtract(effectTime);
                                 int enquiryCount = ts.Days;
                                 int totalDay = enquiryCount;
@@ -109,6 +109,10 @@ namespace GALDALIA.PFEPWindowsServices.CommonServices
                                 sapPlus.EnquiryCount = enquiryCount.ToString();
                                 sapPlus.IsExceedTime = isExceedTime;
                                 sapPlus.ExceedTimeCount = exceedTimeCount.ToString();
+                                if (effectTime == DateTime.Parse(UtilityBase.DefaultMinDate) || approvalFinishedDate == DateTime.Parse(UtilityBase.DefaultMinDate))
+                                {
+                                    sapPlus.EnquiryCount = sapPlus.IsExceedTime = sapPlus.ExceedTimeCount = null;
+                                }
 
                                 Dictionary<string, object> where = new Dictionary<string, object>();
                                 where.Add("SapPlusId", sapPlusId);

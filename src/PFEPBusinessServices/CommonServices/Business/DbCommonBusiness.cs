@@ -23,7 +23,7 @@ namespace GALDALIA.PFEPBusinessServices.CommonServices.Business
         {
             Dictionary<string, object> parameters = new Dictionary<string, object>();
             string sql = "SELECT * FROM (SELECT s.SapPlusId, s.EffectTime, s.Workday, m.供方编号, m.交货周期, m.最小包装量, m.最小送货量, m.PB00, m.币别, m.价格单位, m.审批完成时间"
-                + " FROM SapPlus s INNER JOIN MaterialPricingInfo m ON m.SapPlusId = s.SapPlusId) t" + Where(where, parameters);
+                + " FROM SapPlus s INNER JOIN MaterialPricingInfo m ON m.SapPlusId = s.SapPlusId WHERE m.审批完成时间 IS NOT NULL) t" + Where(where, parameters);
             return ExecuteReader(trans, sql, parameters, r);
         }
 
