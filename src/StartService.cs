@@ -75,10 +75,10 @@ namespace GALDALIA.PFEPWindowsServices
                     // Work runs on a separate thread so OnStart returns promptly, as the service
                     // control manager expects.
                     ThreadWithState threadWitchState = new ThreadWithState();
-                    System.Threading.Thread threadProcessFiles = new System.Threading.Thread(new System.Threading.ThreadStart(threadWitchState.ThreadProcessing));
+                    System.Threading.Thread threadProcessing = new System.Threading.Thread(new System.Threading.ThreadStart(threadWitchState.ThreadProcessing));
                     // Background thread, so it does not keep the process alive once the service stops.
-                    threadProcessFiles.IsBackground = true;
-                    threadProcessFiles.Start();
+                    threadProcessing.IsBackground = true;
+                    threadProcessing.Start();
                 }
             }
             catch (Exception ex)

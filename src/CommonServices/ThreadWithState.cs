@@ -51,34 +51,34 @@ namespace GALDALIA.PFEPWindowsServices.CommonServices
                     string supplierCodes = string.Empty;
                     ResultMessage r = new ResultMessage();
                     Dictionary<string, object> dicName = new Dictionary<string, object>();
-                    using (IDataReader drDelete = new DbCommonBusiness(ConfigInfo.DB.ConnStr, ConfigInfo.DB.DbType).GetMaterialPricingInfoBySupplier(null, dicName, r))
+                    using (IDataReader drMaterialPricing = new DbCommonBusiness(ConfigInfo.DB.ConnStr, ConfigInfo.DB.DbType).GetMaterialPricingInfoBySupplier(null, dicName, r))
                     {
-                        if (drDelete != null)
+                        if (drMaterialPricing != null)
                         {
-                            while (drDelete.Read())
+                            while (drMaterialPricing.Read())
                             {
                                 // Fresh result per row so one row's failure does not mark later
                                 // rows as failed.
                                 r = new ResultMessage();
 
-                                string sapPlusId = drDelete["SapPlusId"].ToString();
-                                DateTime effectTime = GetDate(drDelete["EffectTime"].ToString());
+                                string sapPlusId = drMaterialPricing["SapPlusId"].ToString();
+                                DateTime effectTime = GetDate(drMaterialPricing["EffectTime"].ToString());
                                 // Codes are appended once per row, so a supplier with several
                                 // quotes appears several times in the list, e.g. "A01,A01,B02".
-                                string supplierCode = drDelete["供方编号"].ToString();
+                                string supplierCode = drMaterialPricing["供方编号"].ToString();
                                 if (supplierCodes.Trim().Length > 0) supplierCodes += ",";
                                 supplierCodes += supplierCode;
-                                string deliveryTime = drDelete["交货周期"].ToString();
-                                string zxbzl = drDelete["最小包装量"].ToString();
-                                string zxshl = drDelete["最小送货量"].ToString();
+                                string deliveryTime = drMaterialPricing["交货周期"].ToString();
+                                string zxbzl = drMaterialPricing["最小包装量"].ToString();
+                                string zxshl = drMaterialPricing["最小送货量"].ToString();
                                 // A blank or non-numeric PB00 leaves this row unchanged; the
                                 // other rows are still processed.
                                 decimal pb00;
-                                if (!decimal.TryParse(drDelete["PB00"].ToString(), out pb00)) continue;
-                                string currency = drDelete["币别"].ToString();
-                                string priceUnit = drDelete["价格单位"].ToString();
-                                DateTime approvalFinishedDate = GetDate(drDelete["审批完成时间"].ToString());
-                                int workday = GetWorkday(drDelete["Workday"].ToString());
+                                if (!decimal.TryParse(drMaterialPricing["PB00"].ToString(), out pb00)) continue;
+                                string currency = drMaterialPricing["币别"].ToString();
+                                string priceUnit = drMaterialPricing["价格单位"].ToString();
+                                DateTime approvalFinishedDate = GetDate(drMaterialPricing["审批完成时间"].ToString());
+                                int workday = GetWorkday(drMaterialPricing["Workday"].ToString());
                                 // Days from effect time to approval completion; a blank date maps
                                 // to the default minimum date, and the counts are then not stored.
                                 TimeSpan ts = approvalFinishedDate.Subtract(effectTime);
@@ -119,9 +119,9 @@ namespace GALDALIA.PFEPWindowsServices.CommonServices
 
                                 new SapPlusBusiness(ConfigInfo.DB.ConnStr, ConfigInfo.DB.DbType).UpdateSapPlus(null, sapPlus, where, r);
                             }
-                            if (!drDelete.IsClosed)
+                            if (!drMaterialPricing.IsClosed)
                             {
-                                drDelete.Close();
+                                drMaterialPricing.Close();
                             }
                         }
                     }
