@@ -74,8 +74,8 @@ namespace GALDALIA.PFEPWindowsServices
                 {
                     // Work runs on a separate thread so OnStart returns promptly, as the service
                     // control manager expects.
-                    ThreadWithState threadWitchState = new ThreadWithState();
-                    System.Threading.Thread threadProcessing = new System.Threading.Thread(new System.Threading.ThreadStart(threadWitchState.ThreadProcessing));
+                    ThreadWithState threadWithState = new ThreadWithState();
+                    System.Threading.Thread threadProcessing = new System.Threading.Thread(new System.Threading.ThreadStart(threadWithState.ThreadProcessing));
                     // Background thread, so it does not keep the process alive once the service stops.
                     threadProcessing.IsBackground = true;
                     threadProcessing.Start();

@@ -41,7 +41,7 @@ namespace GALDALIA.PFEPWindowsServices.CommonServices
                         Thread.Sleep(1000 * 60);
                         continue;
                     }
-                    bool execFalg = false;
+                    bool execFlag = false;
                     // Hour of day is computed but not used to gate the run; every pass runs
                     // regardless.
                     string currentDateTime = DateTime.Now.ToString("HH");
@@ -144,7 +144,7 @@ namespace GALDALIA.PFEPWindowsServices.CommonServices
                         {
                             // Codes absent from the returned table are mailed; duplicates in
                             // supplierCodes can repeat in the mail body.
-                            string newSupplier = GetNewSuppiler(supplierCodes, dt);
+                            string newSupplier = GetNewSupplier(supplierCodes, dt);
 
                             if (newSupplier.Trim().Length > 0)
                             {
@@ -167,7 +167,7 @@ namespace GALDALIA.PFEPWindowsServices.CommonServices
                         DataTable dt2 = new ReceivingSiteBusiness(ConfigInfo.DB.ConnStr, ConfigInfo.DB.DbType).GetSupplierCodeIsExists(null, supplierCodes, r);
                         if (dt2 != null)
                         {
-                            string newSupplier = GetNewSuppiler(supplierCodes, dt2);
+                            string newSupplier = GetNewSupplier(supplierCodes, dt2);
 
                             if (newSupplier.Trim().Length > 0)
                             {
@@ -186,12 +186,12 @@ namespace GALDALIA.PFEPWindowsServices.CommonServices
                     Thread.Sleep(1000 * 60);    //暂停一分钟
                     #endregion
                     #endregion
-                    execFalg = true;
+                    execFlag = true;
                     // One-hour pause between passes; with the three one-minute pauses a full cycle
                     // takes a little over an hour.
                     Thread.Sleep(3600 * 1000 * 1);       //暂停1个小时，也就是每个小时，执行一次
-                    // execFalg is always true by now, so this extra pause never runs.
-                    if (execFalg == false)
+                    // execFlag is always true by now, so this extra pause never runs.
+                    if (execFlag == false)
                     {
                         Thread.Sleep(1000 * 60);
                     }
@@ -300,7 +300,7 @@ namespace GALDALIA.PFEPWindowsServices.CommonServices
         /// Exact, case-sensitive match against the SupplierCode column; returns an empty string
         /// when every code is found.
         /// </summary>
-        private string GetNewSuppiler(string supplierCodes, DataTable dt)
+        private string GetNewSupplier(string supplierCodes, DataTable dt)
         {
             string newSupplier = string.Empty;
             foreach (string supplierCode in supplierCodes.Split(','))
