@@ -83,12 +83,11 @@ namespace GALDALIA.PFEPWindowsServices.CommonServices
                                 // to the default minimum date, and the counts are then not stored.
                                 TimeSpan ts = approvalFinishedDate.Subtract(effectTime);
                                 int enquiryCount = ts.Days;
-                                int totalDay = enquiryCount;
                                 // Overdue only when strictly more days than the allowed workday
                                 // count, e.g. 12 days with 10 allowed gives "超期" and 2 overdue
                                 // days.
-                                string isExceedTime = totalDay > workday ? "超期" : "未超期";
-                                int exceedTimeCount = totalDay - workday;
+                                string isExceedTime = enquiryCount > workday ? "超期" : "未超期";
+                                int exceedTimeCount = enquiryCount - workday;
                                 // Clamped so early approvals record 0 rather than a negative
                                 // count.
                                 exceedTimeCount = exceedTimeCount <= 0 ? 0 : exceedTimeCount;
@@ -153,7 +152,7 @@ namespace GALDALIA.PFEPWindowsServices.CommonServices
                                 emailer.MailTo = ConfigInfo.Key.GetInstance().MailToAdmin;
                                 emailer.MailCc = string.Empty;
                                 emailer.MailBcc = string.Empty;
-                                emailer.Subject = string.Format("供应商主数据需要添加新供应商");
+                                emailer.Subject = "供应商主数据需要添加新供应商";
                                 emailer.Body = "新供应商为：" + newSupplier + "<br/><br/>";
                                 new DbCommonBusiness(ConfigInfo.DB.ConnStr, ConfigInfo.DB.DbType).AddEmailTask(null, emailer, r);
                             }
@@ -176,7 +175,7 @@ namespace GALDALIA.PFEPWindowsServices.CommonServices
                                 emailer.MailTo = ConfigInfo.Key.GetInstance().MailToAdmin;
                                 emailer.MailCc = string.Empty;
                                 emailer.MailBcc = string.Empty;
-                                emailer.Subject = string.Format("收料地点需要添加新供应商");
+                                emailer.Subject = "收料地点需要添加新供应商";
                                 emailer.Body = "新供应商为：" + newSupplier + "<br/><br/>";
                                 new DbCommonBusiness(ConfigInfo.DB.ConnStr, ConfigInfo.DB.DbType).AddEmailTask(null, emailer, r);
                             }
@@ -213,7 +212,7 @@ namespace GALDALIA.PFEPWindowsServices.CommonServices
                 emailer.MailBcc = string.Empty;
                 emailer.Subject = string.Format("主题：服务（{0}）异常", Utility.serviceName);
                 // Only the exception message is mailed; the stack trace goes to the log below.
-                emailer.Body = msg + "<br/><br/>所属机器：" + ConfigInfo.Key.GetInstance().MachineName + "<br/><br/>邮件异常信息：<br/>" + ex.Message.ToString(); ;
+                emailer.Body = msg + "<br/><br/>所属机器：" + ConfigInfo.Key.GetInstance().MachineName + "<br/><br/>邮件异常信息：<br/>" + ex.Message;
                 new DbCommonBusiness(ConfigInfo.DB.ConnStr, ConfigInfo.DB.DbType).AddEmailTask(null, emailer, r);
                 // Mail outcome is appended so the log shows whether the administrator was
                 // notified.
