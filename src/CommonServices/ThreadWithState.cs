@@ -261,7 +261,7 @@ namespace GALDALIA.PFEPWindowsServices.CommonServices
         }
 
         /// <summary>
-        /// Not called anywhere in the shown code.
+        /// time 是否为 Config.xml 中 Times 所列的执行时间（多个以 | 分隔）；未调用
         /// </summary>
         private bool TimeOut(string time)
         {
